@@ -1,0 +1,46 @@
+// Stand-in for the game itself (a Unity host): buildings, cells, islands and the build interface, driven by the host.
+using DiceKingdoms.Game;
+
+namespace DiceKingdoms.Game
+{
+    public enum Building { House, GuardTower, Lighthouse, Cathedral }
+
+    public class Cell(Building building)
+    {
+        public Building Building => building;
+        public int? Planned { get; set; }
+        public bool Shoots() => building is Building.GuardTower or Building.Lighthouse;
+        public int FishBonus() => building == Building.Lighthouse ? 1 : 0;
+    }
+
+    public class Island
+    {
+        public int Food { get; set; }
+        public int Gold { get; set; }
+        public List<Cell> Cells { get; } = new();
+
+        public void Harvest()
+        {
+            foreach (var cell in Cells)
+                if (cell.Building == Building.House && Food > 0) Food--;
+            foreach (var cell in Cells) cell.Planned = null;
+        }
+    }
+
+    public class BuildData(Island island)
+    {
+        public Island Island => island;
+    }
+}
+
+namespace DiceKingdoms.Interface
+{
+    public class BuildInterface(BuildData data, IntPtr pointer)
+    {
+        public BuildData Data => data;
+        public IntPtr Pointer => pointer;
+        public void OnEnable() { }
+        public void OnDisable() { }
+        public void RefreshButtons() { }
+    }
+}
