@@ -1,19 +1,19 @@
-// The start: plays the host's part (the loader, UiKit and the game) in one match of two players.
+// The start: the host's part (loader, UiKit, game) in one match.
 using DiceKingdoms.Game;
 using DiceKingdoms.Interface;
 using MelsaNex.ModCore;
+using MelsaNex.UiKit;
 using MelsaNex.UiKit.Custom;
 using MelsaNex.Upkeep;
 using static MelsaNex.ModCore.ModCore;
 
 new Plugin().Load();
-MelsaNex.UiKit.UiKit.Ready();
+UiKit.Ready();
 
 Island NewIsland(int food, int gold)
 {
     var island = new Island { Food = food, Gold = gold };
-    Building[] buildings = [Building.House, Building.House, Building.GuardTower, Building.Lighthouse, Building.Cathedral, Building.Cathedral];
-    island.Cells.AddRange(buildings.Select(b => new Cell(b)));
+    foreach (var b in "HHGLCC") island.Cells.Add(new Cell((Building)"HGLC".IndexOf(b)));
     return island;
 }
 
@@ -22,7 +22,7 @@ Match.Start(me, new MatchPlayer(2, true, NewIsland(2, 2)));
 Match.Enter(1, MatchPhase.Build);
 new BuildInterface(new BuildData(me.Island), 1).OnEnable();
 
-var ui = MelsaNex.UiKit.UiKit.Scopes[Plugin.Guid];
+var ui = UiKit.Scopes[Plugin.Guid];
 ui.Native.TopBar.Buttons[0].Click();
 var window = ui.Custom.Open[0];
 Console.WriteLine(window);
@@ -33,14 +33,10 @@ Console.WriteLine(window);
 for (var turn = 1; turn <= 2; turn++)
 {
     Match.Enter(turn, MatchPhase.Harvest);
-    foreach (var player in Players.All) player.Island.Harvest();
+    foreach (var p in Players.All) p.Island.Harvest();
     Match.Enter(turn, MatchPhase.Combat);
-    foreach (var player in Players.All)
-    {
-        var cells = player.Island.Cells;
-        Console.WriteLine($"turn {turn}, player {player.Id}: food {player.Island.Food}, gold {player.Island.Gold}, " +
-                          $"shots {cells.Count(c => c.Shoots())}, fish bonus {cells.Sum(c => c.FishBonus())}");
-    }
+    foreach (var (p, i) in Players.All.Select(p => (p.Id, p.Island)))
+        Console.WriteLine($"turn {turn}, player {p}: food {i.Food}, gold {i.Gold}, shots {i.Cells.Count(c => c.Shoots())}, fish bonus {i.Cells.Sum(c => c.FishBonus())}");
     Console.WriteLine(window);
     Match.Enter(turn + 1, MatchPhase.Build);
 }

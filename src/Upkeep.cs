@@ -1,15 +1,9 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using DiceKingdoms.Game;
 using MelsaNex.ModCore.Tools;
 
 namespace MelsaNex.Upkeep;
 
-/// <summary>
-/// The rule: at each harvest guard towers eat food and lighthouses cost gold. Unfed towers and
-/// unpaid lighthouses do not shoot until the island's next harvest, unpaid lighthouses give no fish bonus.
-/// </summary>
+/// <summary>At each harvest guard towers eat food and lighthouses cost gold, or stay unserved until the next.</summary>
 internal static class Upkeep
 {
     internal const int TowerFood = 1, LighthouseCost = 2, OfferGold = 5;
@@ -30,14 +24,13 @@ internal static class Upkeep
     private static void TowersFirst(Island __instance) => Serve(__instance, true);
     private static void HousesFirst(Island __instance) => Serve(__instance, false);
 
-    /// <summary>Serves the towers and lighthouses before the houses eat or after, as the owner's third flag says.</summary>
     private static void Serve(Island island, bool towersFirst)
     {
         try
         {
             if (!On) return;
-            var owner = ModCore.ModCore.Players.All.FirstOrDefault(p => p.Island == island);
-            var flags = Choices.Of(owner, ModCore.ModCore.Match.Turn);
+            var flags = Choices.Of(ModCore.ModCore.Players.All.FirstOrDefault(p => p.Island == island), ModCore.ModCore.Match.Turn);
+            // The third flag says whether the towers are served before the houses eat or after.
             if ((flags[2] == '1') != towersFirst) return;
             var unserved = Unserved[island] = new HashSet<Cell>();
             foreach (var cell in island.Cells)
@@ -64,7 +57,6 @@ internal static class Upkeep
         return false;
     }
 
-    /// <summary>Only lighthouses are unserved with a fish bonus, so an unserved cell gives none.</summary>
     private static bool FishBonus(Cell __instance, ref int __result)
     {
         if (!IsUnserved(__instance)) return true;
@@ -83,7 +75,7 @@ internal static class Upkeep
 
     internal static int OfferedForNextHarvest(Island? island) => Cathedrals(island).Count(c => c.Planned == 0);
 
-    /// <summary>The unfed towers and unpaid lighthouses of the island's last harvest; paying is false before its first.</summary>
+    /// <summary>Paying is false before the island's first harvest in this match.</summary>
     internal static (int towers, int lighthouses, bool paying) Unpaid(Island? island) =>
         island != null && Unserved.TryGetValue(island, out var cells)
             ? (cells.Count(c => c.Building == Building.GuardTower), cells.Count(c => c.Building == Building.Lighthouse), true)

@@ -1,31 +1,24 @@
-// Stand-in for the BepInEx mod loader (IL2CPP flavour): plug-in attributes, BasePlugin, logging and settings kept in memory.
+// Stand-in for the BepInEx mod loader (IL2CPP), with settings in memory.
 using System.Reflection;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 
 namespace BepInEx
 {
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BepInPlugin(string guid, string name, string version) : Attribute
+    public sealed class BepInPlugin : Attribute
     {
-        public string GUID => guid;
-        public string Name => name;
-        public string Version => version;
+        public BepInPlugin(string guid, string name, string version) => Name = name;
+        public string Name { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class BepInDependency(string guid, BepInDependency.DependencyFlags flags) : Attribute
+    public sealed class BepInDependency : Attribute
     {
+        public BepInDependency(string guid, DependencyFlags flags) { }
         public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
-        public string Guid => guid;
-        public DependencyFlags Flags => flags;
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BepInProcess(string name) : Attribute
-    {
-        public string Name => name;
-    }
+    public sealed class BepInProcess(string name) : Attribute { public string Name => name; }
 }
 
 namespace BepInEx.Unity.IL2CPP
@@ -43,10 +36,9 @@ namespace BepInEx.Logging
 {
     public class ManualLogSource(string name)
     {
-        public void LogInfo(object data) => Write("Info", data);
-        public void LogWarning(object data) => Write("Warning", data);
-        public void LogError(object data) => Write("Error", data);
-        private void Write(string level, object data) => Console.WriteLine($"[{level}: {name}] {data}");
+        public void LogInfo(object data) => Console.WriteLine($"[Info: {name}] {data}");
+        public void LogWarning(object data) => Console.WriteLine($"[Warning: {name}] {data}");
+        public void LogError(object data) => Console.WriteLine($"[Error: {name}] {data}");
     }
 }
 
@@ -56,26 +48,21 @@ namespace BepInEx.Configuration
     {
         private readonly Dictionary<string, object> _entries = new();
 
-        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
-        {
-            if (!_entries.TryGetValue(section + "." + key, out var entry))
-                _entries[section + "." + key] = entry = new ConfigEntry<T>(defaultValue);
-            return (ConfigEntry<T>)entry;
-        }
+        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) =>
+            (ConfigEntry<T>)(_entries.TryGetValue(section + "/" + key, out var e) ? e : _entries[section + "/" + key] = new ConfigEntry<T>(defaultValue));
     }
 
-    public class ConfigEntry<T>(T initial)
+    public class ConfigEntry<T>(T current)
     {
-        private T _value = initial;
         public event EventHandler? SettingChanged;
 
         public T Value
         {
-            get => _value;
+            get => current;
             set
             {
-                if (EqualityComparer<T>.Default.Equals(_value, value)) return;
-                _value = value;
+                if (Equals(current, value)) return;
+                current = value;
                 SettingChanged?.Invoke(this, EventArgs.Empty);
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for the game itself (a Unity host): buildings, cells, islands and the build interface, driven by the host.
+// Stand-in for the game (a Unity host), driven by the host.
 using DiceKingdoms.Game;
 
 namespace DiceKingdoms.Game
@@ -27,10 +27,7 @@ namespace DiceKingdoms.Game
         }
     }
 
-    public class BuildData(Island island)
-    {
-        public Island Island => island;
-    }
+    public record BuildData(Island Island);
 }
 
 namespace DiceKingdoms.Interface

@@ -1,4 +1,4 @@
-// Stand-in for the maker's ModCore library: match, lobby values, players, texts, build actions, the mod switch and the patcher.
+// Stand-in for the maker's ModCore library; the host drives the match.
 using System.Text.Json;
 using BepInEx.Configuration;
 using BepInEx.Logging;
@@ -9,19 +9,13 @@ namespace MelsaNex.ModCore
 {
     public enum MatchPhase { Build, Harvest, Combat }
 
-    public class MatchPlayer(ulong id, bool isAI, Island island)
-    {
-        public ulong Id => id;
-        public bool IsAI => isAI;
-        public Island Island => island;
-    }
+    public record MatchPlayer(ulong Id, bool IsAI, Island Island);
 
     public class TextSet(Dictionary<string, Dictionary<string, string>> texts)
     {
         public string? Get(string key) => Find(ModCore.Texts.Language, key) ?? Find("en", key);
         public string? Get(string key, params object?[] values) => Get(key) is { } text ? string.Format(text, values) : null;
-        private string? Find(string language, string key) =>
-            texts.TryGetValue(language, out var set) && set.TryGetValue(key, out var text) ? text : null;
+        private string? Find(string language, string key) => texts.GetValueOrDefault(language)?.GetValueOrDefault(key);
     }
 
     public class ModSwitch(ConfigEntry<bool> enabled)
@@ -46,22 +40,13 @@ namespace MelsaNex.ModCore
 
             public static void Start(params MatchPlayer[] players)
             {
-                Players.All = players;
-                (Running, Turn, Phase) = (true, 0, MatchPhase.Build);
+                (Players.All, Running, Turn, Phase) = (players, true, 0, MatchPhase.Build);
                 Started?.Invoke();
             }
 
-            public static void Enter(int turn, MatchPhase phase)
-            {
-                (Turn, Phase) = (turn, phase);
-                PhaseEntered?.Invoke(phase);
-            }
+            public static void Enter(int turn, MatchPhase phase) { (Turn, Phase) = (turn, phase); PhaseEntered?.Invoke(phase); }
 
-            public static void End()
-            {
-                Running = false;
-                Ended?.Invoke();
-            }
+            public static void End() { Running = false; Ended?.Invoke(); }
         }
 
         public static class Lobby
@@ -82,14 +67,9 @@ namespace MelsaNex.ModCore
 
         public static class Texts
         {
-            private static string _language = "en";
             public static event Action? LanguageChanged;
-
-            public static string Language
-            {
-                get => _language;
-                set { _language = value; LanguageChanged?.Invoke(); }
-            }
+            public static string Language { get; private set; } = "en";
+            public static void ChangeLanguage(string language) { Language = language; LanguageChanged?.Invoke(); }
 
             public static TextSet Load(string file) => new(JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(
                 File.ReadAllText(Path.Combine(AppContext.BaseDirectory, file)))!);
@@ -124,16 +104,11 @@ namespace MelsaNex.ModCore.Tools
         {
             try
             {
-                _harmony.Patch(AccessTools.Method(type, method),
-                    prefix == null ? null : new HarmonyMethod(patchesType, prefix),
+                _harmony.Patch(AccessTools.Method(type, method), prefix == null ? null : new HarmonyMethod(patchesType, prefix),
                     postfix == null ? null : new HarmonyMethod(patchesType, postfix));
                 _applied++;
             }
-            catch (Exception e)
-            {
-                _failed++;
-                log.LogError($"patch {type.Name}.{method}: {e.Message}");
-            }
+            catch (Exception e) { _failed++; log.LogError($"patch {type.Name}.{method}: {e.Message}"); }
         }
 
         public void Summary() => log.LogInfo($"patches: {_applied} applied, {_failed} failed");

@@ -1,15 +1,11 @@
-// Stand-in for the maker's UiKit library: scopes, the native top bar and custom windows, kept as plain objects that the host clicks and prints.
+// Stand-in for the maker's UiKit library: plain objects that the host clicks and prints.
 namespace MelsaNex.UiKit
 {
     public static class UiKit
     {
         public static Dictionary<string, UiScope> Scopes { get; } = new();
         public static UiScope CreateScope(string id) => Scopes[id] = new UiScope();
-
-        public static void Ready()
-        {
-            foreach (var scope in Scopes.Values) scope.MakeReady();
-        }
+        public static void Ready() { foreach (var scope in Scopes.Values) scope.MakeReady(); }
     }
 
     public class UiScope
@@ -18,28 +14,14 @@ namespace MelsaNex.UiKit
         private Action<UiScope>? _waiting;
         public Native.NativeUi Native { get; } = new();
         public Custom.CustomUi Custom { get; } = new();
-
-        public void WhenReady(Action<UiScope> action)
-        {
-            if (_ready) action(this);
-            else _waiting += action;
-        }
-
-        internal void MakeReady()
-        {
-            _ready = true;
-            _waiting?.Invoke(this);
-            _waiting = null;
-        }
+        public void WhenReady(Action<UiScope> action) { if (_ready) action(this); else _waiting += action; }
+        internal void MakeReady() { _ready = true; _waiting?.Invoke(this); }
     }
 }
 
 namespace MelsaNex.UiKit.Native
 {
-    public class NativeUi
-    {
-        public TopBar TopBar { get; } = new();
-    }
+    public class NativeUi { public TopBar TopBar { get; } = new(); }
 
     public class TopBar
     {
@@ -47,9 +29,8 @@ namespace MelsaNex.UiKit.Native
 
         public TopBarButtonHandle AddIconButton(string icon, string tooltip, Action onClick, int order)
         {
-            var button = new TopBarButtonHandle(tooltip, onClick);
-            Buttons.Add(button);
-            return button;
+            Buttons.Add(new(tooltip, onClick));
+            return Buttons[^1];
         }
     }
 
@@ -68,14 +49,7 @@ namespace MelsaNex.UiKit.Custom
     public class CustomUi
     {
         public List<UiWindow> Open { get; } = new();
-
-        public UiWindow Window(Action<UiWindow> build)
-        {
-            var window = new UiWindow(this);
-            build(window);
-            Open.Add(window);
-            return window;
-        }
+        public UiWindow Window(Action<UiWindow> build) { var window = new UiWindow(this); build(window); Open.Add(window); return window; }
     }
 
     public class UiWindow(CustomUi ui)
@@ -89,13 +63,7 @@ namespace MelsaNex.UiKit.Custom
         public UiWindow Draggable() => this;
         public UiWindow Closable() => this;
         public UiWindow OnClose(Action action) { _onClose = action; return this; }
-
-        public void Close()
-        {
-            ui.Open.Remove(this);
-            _onClose?.Invoke();
-        }
-
+        public void Close() { ui.Open.Remove(this); _onClose?.Invoke(); }
         public override string ToString() => string.Join(Environment.NewLine, Body.Items.Prepend($"== {_title} =="));
     }
 
@@ -109,11 +77,7 @@ namespace MelsaNex.UiKit.Custom
         private T Add<T>(T item) where T : notnull { Items.Add(item); return item; }
     }
 
-    public class UiText
-    {
-        public string Value { get; set; } = "";
-        public override string ToString() => Value;
-    }
+    public class UiText { public string Value { get; set; } = ""; public override string ToString() => Value; }
 
     public class UiToggle(string label, bool value, Action<bool> onChange)
     {
