@@ -5,17 +5,14 @@ using MelsaNex.ModCore;
 using MelsaNex.UiKit;
 using MelsaNex.UiKit.Custom;
 using MelsaNex.Upkeep;
+using static DiceKingdoms.Game.Building;
 using static MelsaNex.ModCore.ModCore;
 
 new Plugin().Load();
 UiKit.Ready();
 
-Island NewIsland(int food, int gold)
-{
-    var island = new Island { Food = food, Gold = gold };
-    foreach (var b in "HHGLCC") island.Cells.Add(new Cell((Building)"HGLC".IndexOf(b)));
-    return island;
-}
+Island NewIsland(int food, int gold) =>
+    new() { Food = food, Gold = gold, Cells = { new(House), new(House), new(GuardTower), new(Lighthouse), new(Cathedral), new(Cathedral) } };
 
 var me = Players.Local = new MatchPlayer(1, false, NewIsland(4, 3));
 Match.Start(me, new MatchPlayer(2, true, NewIsland(2, 2)));
