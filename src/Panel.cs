@@ -116,9 +116,9 @@ internal static class Panel
             foreach (var cell in Upkeep.Cathedrals(data.Island))
                 if (ModCore.ModCore.BuildActions.Plan(data, 0, cell)) offered++;
             _build?.RefreshButtons();
-            Plugin.L.LogInfo($"offering: {offered} Cathedral(s)");
+            Plugin.Logger.LogInfo($"offering: {offered} Cathedral(s)");
         }
-        catch (Exception e) { Plugin.L.LogWarning("offering: " + e.Message); }
+        catch (Exception e) { Plugin.Logger.LogWarning("offering: " + e.Message); }
         Redraw();
     }
 

@@ -17,7 +17,7 @@ public sealed class Plugin : BasePlugin
     public const string Name = "DiceKingdoms Upkeep";
     public const string Version = "1.0.3";
 
-    internal static BepInEx.Logging.ManualLogSource L = null!;
+    internal static BepInEx.Logging.ManualLogSource Logger = null!;
     internal static bool On;
     private static readonly HashSet<string> Logged = new();
 
@@ -25,7 +25,7 @@ public sealed class Plugin : BasePlugin
     {
         // Texts and the logger are set before anything that may use them is installed.
         Tx.Load();
-        L = Log;
+        Logger = Log;
         Choices.Bind(Config);
         var patcher = new Patcher(Guid, Log);
         Upkeep.Install(patcher);
@@ -45,6 +45,6 @@ public sealed class Plugin : BasePlugin
     {
         // HashSet.Add returns false for a known key, so each key logs at most once per process.
         if (!Logged.Add(key)) return;
-        L?.LogError(message);
+        Logger?.LogError(message);
     }
 }
